@@ -1,0 +1,9 @@
+namespace Welsano.WpfCanvas
+{
+    /// <summary>
+    /// 配置
+    /// </summary>
+    public class ConfigureViewModel
+    {
+    }
+}

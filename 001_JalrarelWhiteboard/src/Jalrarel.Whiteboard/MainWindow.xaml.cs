@@ -62,14 +62,14 @@ namespace Welsano.Whiteboard
         {
             if (bitmapImageMap.Count == 0)
             {
-                bitmapImageMap.Add("shubiao_selected", new BitmapImage(new Uri("pack://application:,,, /Welsano.Whiteboard;component/Resource/icon_xuanze@3x.png")));
-                bitmapImageMap.Add("huabi_rest", new BitmapImage(new Uri("pack://application:,,, /Welsano.Whiteboard;component/Resource/icon_pen@3x.png")));
-                bitmapImageMap.Add("shubiao_rest", new BitmapImage(new Uri("pack://application:,,, /Welsano.Whiteboard;component/Resource/icon_xuanze@3x.png")));
-                bitmapImageMap.Add("xiangpi_rest", new BitmapImage(new Uri("pack://application:,,, /Welsano.Whiteboard;component/Resource/icon_rubber@3x.png")));
-                bitmapImageMap.Add("huabi_selected", new BitmapImage(new Uri("pack://application:,,, /Welsano.Whiteboard;component/Resource/icon_pen@3x.png")));
-                bitmapImageMap.Add("xiangpi_selected", new BitmapImage(new Uri("pack://application:,,, /Welsano.Whiteboard;component/Resource/icon_rubber@3x.png")));
-                bitmapImageMap.Add("zhankai_selected", new BitmapImage(new Uri("pack://application:,,, /Welsano.Whiteboard;component/Resource/icon_zhankai@2x.png")));
-                bitmapImageMap.Add("shouqi_selected", new BitmapImage(new Uri("pack://application:,,, /Welsano.Whiteboard;component/Resource/icon_shouqi@3x.png")));
+                bitmapImageMap.Add("shubiao_selected", new BitmapImage(new Uri("pack://application:,,,/Welsano.Whiteboard;component/Resource/icon_xuanze@3x.png")));
+                bitmapImageMap.Add("huabi_rest", new BitmapImage(new Uri("pack://application:,,,/Welsano.Whiteboard;component/Resource/icon_pen@3x.png")));
+                bitmapImageMap.Add("shubiao_rest", new BitmapImage(new Uri("pack://application:,,,/Welsano.Whiteboard;component/Resource/icon_xuanze@3x.png")));
+                bitmapImageMap.Add("xiangpi_rest", new BitmapImage(new Uri("pack://application:,,,/Welsano.Whiteboard;component/Resource/icon_rubber@3x.png")));
+                bitmapImageMap.Add("huabi_selected", new BitmapImage(new Uri("pack://application:,,,/Welsano.Whiteboard;component/Resource/icon_pen@3x.png")));
+                bitmapImageMap.Add("xiangpi_selected", new BitmapImage(new Uri("pack://application:,,,/Welsano.Whiteboard;component/Resource/icon_rubber@3x.png")));
+                bitmapImageMap.Add("zhankai_selected", new BitmapImage(new Uri("pack://application:,,,/Welsano.Whiteboard;component/Resource/icon_zhankai@2x.png")));
+                bitmapImageMap.Add("shouqi_selected", new BitmapImage(new Uri("pack://application:,,,/Welsano.Whiteboard;component/Resource/icon_shouqi@3x.png")));
             }
         }
 

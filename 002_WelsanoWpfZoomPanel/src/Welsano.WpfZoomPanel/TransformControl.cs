@@ -46,15 +46,18 @@ namespace Welsano.WpfZoomPanel
         {
             base.OnApplyTemplate();
             contentPresenter = (Viewbox)this.Template.FindName("ZoomViewbox", this);
+            ((Button)this.Template.FindName("ResetButton", this)).Click += (a, b) => ResetChange();
             Loaded += (a,b) => {
                 contentPresenter.MouseLeftButtonDown += Canvas_MouseLeftButtonDown;
                 contentPresenter.MouseMove += Canvas_MouseMove;
                 contentPresenter.MouseLeftButtonUp += ContentPresenter_MouseLeftButtonUp;
+                contentPresenter.MouseWheel += Canvas_MouseWheel;
             };
             Unloaded += (a, b) => {
                 contentPresenter.MouseLeftButtonDown -= Canvas_MouseLeftButtonDown;
                 contentPresenter.MouseMove -= Canvas_MouseMove;
                 contentPresenter.MouseLeftButtonUp -= ContentPresenter_MouseLeftButtonUp;
+                contentPresenter.MouseWheel -= Canvas_MouseWheel;
             };
         }
 

@@ -213,6 +213,7 @@ namespace Welsano.Whiteboard
         private void btnArrow_Click(object sender, RoutedEventArgs e)
         {
             ChouTouWindows(1);
+            cz.EnableCanvasMove = true;
             btnArrow.Background = new SolidColorBrush(Colors.White);
         }
         /// <summary>

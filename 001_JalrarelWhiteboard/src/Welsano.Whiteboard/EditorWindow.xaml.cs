@@ -159,6 +159,7 @@ namespace Welsano.Whiteboard
         private void btnArrow_Click(object sender, RoutedEventArgs e)
         {
             ChouTouWindows(1);
+            cz.EnableCanvasMove = true;
             btnArrow.Background = new SolidColorBrush(System.Windows.Media.Colors.White);
         }
 
@@ -350,13 +351,13 @@ namespace Welsano.Whiteboard
             switch (radio.Name)
             {
                 case "CbxnRubberSize5":
-                    SwitchPen(5);
+                    shapeDrawingControl.InkCanvas.EraserShape = new EllipseStylusShape(5, 5);
                     break;
                 case "CbxnRubberSize10":
-                    SwitchPen(10);
+                    shapeDrawingControl.InkCanvas.EraserShape = new EllipseStylusShape(10, 10);
                     break;
                 default:
-                    SwitchPen(5);
+                    shapeDrawingControl.InkCanvas.EraserShape = new EllipseStylusShape(5, 5);
                     break;
             }
         }

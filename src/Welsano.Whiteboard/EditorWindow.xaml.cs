@@ -51,7 +51,7 @@ namespace Welsano.Whiteboard
             initBitmapImages();
             this.Loaded += PreviewFrame_Loaded;
             this.shapeDrawingControl.InkCanvas.Strokes.StrokesChanged += Strokes_StrokesChanged;
-            ChouTouWindows(1);
+            ChuanTouWindows(1);
         }
 
         private void Strokes_StrokesChanged(object sender, System.Windows.Ink.StrokeCollectionChangedEventArgs e)
@@ -158,12 +158,12 @@ namespace Welsano.Whiteboard
         }
         private void btnArrow_Click(object sender, RoutedEventArgs e)
         {
-            ChouTouWindows(1);
+            ChuanTouWindows(1);
             cz.EnableCanvasMove = true;
             btnArrow.Background = new SolidColorBrush(System.Windows.Media.Colors.White);
         }
 
-        private void ChouTouWindows(int type)
+        private void ChuanTouWindows(int type)
         {
             //移动
             if (type == 1)
@@ -189,7 +189,7 @@ namespace Welsano.Whiteboard
         /// <param name="e"></param>
         private void btnPen_Click(object sender, RoutedEventArgs e)
         {
-            ChouTouWindows(2);
+            ChuanTouWindows(2);
             shubiaoImage.Source = GetbtnBitmap("shubiao_rest");
             xiangpiImage.Source = GetbtnBitmap("xiangpi_rest");
             huabiImage.Source = GetbtnBitmap("huabi_selected");
@@ -203,7 +203,7 @@ namespace Welsano.Whiteboard
 
         private void CbxColor_Click(object sender, RoutedEventArgs e)
         {
-            ChouTouWindows(2);
+            ChuanTouWindows(2);
             RadioButton radio = sender as RadioButton;
             SelectPen(radio.Name);
         }
@@ -239,7 +239,7 @@ namespace Welsano.Whiteboard
         /// <param name="penName"></param>
         private void SelectPen(string penName)
         {
-            ChouTouWindows(2);
+            ChuanTouWindows(2);
             ColorEnum enumColor = ColorEnum.Red;
             switch (penName)
             {
@@ -297,7 +297,7 @@ namespace Welsano.Whiteboard
         /// <param name="e"></param>
         private void CbxPenSize_Click(object sender, RoutedEventArgs e)
         {
-            ChouTouWindows(2);
+            ChuanTouWindows(2);
             RadioButton radio = sender as RadioButton;
             SetPenSizeChecked(radio.Name);
             switch (radio.Name)
@@ -347,7 +347,7 @@ namespace Welsano.Whiteboard
         {
             RadioButton radio = sender as RadioButton;
             SetRubberSizeChecked(radio.Name);
-            ChouTouWindows(2);
+            ChuanTouWindows(2);
             switch (radio.Name)
             {
                 case "CbxnRubberSize5":
@@ -430,7 +430,7 @@ namespace Welsano.Whiteboard
         #endregion
         private void btnRubber_Click(object sender, RoutedEventArgs e)
         {
-            ChouTouWindows(2);
+            ChuanTouWindows(2);
             shubiaoImage.Source = GetbtnBitmap("shubiao_rest");
             huabiImage.Source = GetbtnBitmap("huabi_rest");
             xiangpiImage.Source = GetbtnBitmap("xiangpi_selected");
@@ -446,7 +446,7 @@ namespace Welsano.Whiteboard
         /// <param name="e"></param>
         private void btnClear_Button_Click(object sender, RoutedEventArgs e)
         {
-            ChouTouWindows(2);
+            ChuanTouWindows(2);
             List<ShapeUserControl> lstShape = new List<ShapeUserControl>();
             foreach (var item in shapeDrawingControl.InkCanvas.Children)
             {

@@ -51,7 +51,7 @@ namespace Welsano.Whiteboard
             initBitmapImages();
             Loaded += PreviewFrame_Loaded;
             shapeDrawingControl.Strokes.StrokesChanged += Strokes_StrokesChanged;
-            ChouTouWindows(1);
+            ChuanTouWindows(1);
             SetPenColor(shapeDrawingControl, ColorEnum.Red);
             SwitchPen(currentPenSize);
             AddHandler(MouseMoveEvent, new MouseEventHandler(shapeDrawingControl_MouseMove), true);
@@ -212,7 +212,7 @@ namespace Welsano.Whiteboard
         /// </summary>
         private void btnArrow_Click(object sender, RoutedEventArgs e)
         {
-            ChouTouWindows(1);
+            ChuanTouWindows(1);
             cz.EnableCanvasMove = true;
             btnArrow.Background = new SolidColorBrush(Colors.White);
         }
@@ -220,7 +220,7 @@ namespace Welsano.Whiteboard
         /// 穿透窗体
         /// </summary>
         /// <param name="type"></param>
-        private void ChouTouWindows(int type)
+        private void ChuanTouWindows(int type)
         {
             if (type == 1)
             {
@@ -266,7 +266,7 @@ namespace Welsano.Whiteboard
         private void btnPen_Click(object sender, RoutedEventArgs e)
         {
 
-            ChouTouWindows(2);
+            ChuanTouWindows(2);
             shubiaoImage.Source = GetbtnBitmap("shubiao_rest");
             xiangpiImage.Source = GetbtnBitmap("xiangpi_rest");
             huabiImage.Source = GetbtnBitmap("huabi_selected");
@@ -282,14 +282,14 @@ namespace Welsano.Whiteboard
         /// </summary>
         private void CbxColor_Click(object sender, RoutedEventArgs e)
         {
-            ChouTouWindows(2);//鼠标可操作
+            ChuanTouWindows(2);//鼠标可操作
             RadioButton rbtn = sender as RadioButton;
             SelectPen(rbtn.Name);
         }
 
         private void SelectPen(string penName)
         {
-            ChouTouWindows(2);//鼠标可操作
+            ChuanTouWindows(2);//鼠标可操作
             ColorEnum color = ColorEnum.Red;
             switch (penName)
             {
@@ -342,7 +342,7 @@ namespace Welsano.Whiteboard
         /// </summary>
         private void CbxPenSize_Click(object sender, RoutedEventArgs e)
         {
-            ChouTouWindows(2);//鼠标可操作
+            ChuanTouWindows(2);//鼠标可操作
             RadioButton rbtn = sender as RadioButton;
             SetPenSizeChecked(rbtn.Name);
             switch (rbtn.Name)
@@ -400,7 +400,7 @@ namespace Welsano.Whiteboard
         /// </summary>
         private void CbxPenStyle_Click(object sender, RoutedEventArgs e)
         {
-            ChouTouWindows(2);//鼠标可操作
+            ChuanTouWindows(2);//鼠标可操作
             RadioButton rbtn = sender as RadioButton;
             SetPenStyleChecked(rbtn.Name);
         }
@@ -580,7 +580,7 @@ namespace Welsano.Whiteboard
         {
             RadioButton rbtn = sender as RadioButton;
             SetRubberSizeChecked(rbtn.Name);
-            ChouTouWindows(2);//鼠标可操作
+            ChuanTouWindows(2);//鼠标可操作
             switch (rbtn.Name)
             {
                 case "CbxnRubberSize5":
@@ -629,7 +629,7 @@ namespace Welsano.Whiteboard
         /// </summary>
         private void btnRubber_Click(object sender, RoutedEventArgs e)
         {
-            ChouTouWindows(2);
+            ChuanTouWindows(2);
             shubiaoImage.Source = GetbtnBitmap("shubiao_rest");
             huabiImage.Source = GetbtnBitmap("huabi_rest");
             xiangpiImage.Source = GetbtnBitmap("xiangpi_selected");
@@ -653,7 +653,7 @@ namespace Welsano.Whiteboard
         /// </summary>
         private void btnClear_Button_Click(object sender, RoutedEventArgs e)
         {
-            ChouTouWindows(2);
+            ChuanTouWindows(2);
             shapeDrawingControl.Strokes?.Clear();
             tempList = new Stack<Stack<UnDoStrokeCollection>>();
         }

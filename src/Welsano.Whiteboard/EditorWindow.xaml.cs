@@ -415,12 +415,12 @@ namespace Welsano.Whiteboard
                 {
                     cz.EnableCanvasMove = false;
                     var color = shapeDrawingControl.InkCanvas.DefaultDrawingAttributes.Color.ToString();
-                    Brush Bursh = (Brush)new BrushConverter().ConvertFrom(color);
+                    Brush brush = (Brush)new BrushConverter().ConvertFrom(color);
                     shapeDrawingControl.DrawingShape = shapeUserControl;
-                    shapeDrawingControl.SelectedPathStroke = Bursh;
+                    shapeDrawingControl.SelectedPathStroke = brush;
                     //判断是填充还是描边
                     if (shapeUserControl.PathFill != System.Windows.Media.Brushes.Transparent)
-                        shapeDrawingControl.SelectedPathFill = Bursh;
+                        shapeDrawingControl.SelectedPathFill = brush;
                     else
                         shapeDrawingControl.SelectedPathFill = System.Windows.Media.Brushes.Transparent;
                     this.shapeDrawingControl.IsHitTestVisible = true;

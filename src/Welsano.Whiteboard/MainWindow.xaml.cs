@@ -32,7 +32,7 @@ namespace Welsano.Whiteboard
         private double row2Height = 0;
 
         private List<CircleHistory> valuePairs = new List<CircleHistory>();//画圆的历史记录
-        private bool IsLefftButton = false;
+        private bool IsLeftButton = false;
         public MainWindow()
         {
             InitializeComponent();
@@ -458,11 +458,11 @@ namespace Welsano.Whiteboard
         private void shapeDrawingControl_MouseDown(object sender, MouseButtonEventArgs e)
         {
             if (e.LeftButton == MouseButtonState.Pressed)
-                IsLefftButton = true;
+                IsLeftButton = true;
         }
         private void shapeDrawingControl_MouseUp(object sender, MouseButtonEventArgs e)
         {
-            IsLefftButton = false;
+            IsLeftButton = false;
         }
         /// <summary>
         /// 当鼠标移动的时候
@@ -478,7 +478,7 @@ namespace Welsano.Whiteboard
             }
             if (e.LeftButton == MouseButtonState.Pressed)
             {
-                if (!isRubber && IsLefftButton)
+                if (!isRubber && IsLeftButton)
                 {
                     Point endP = e.GetPosition(shapeDrawingControl);
                     List<Point> pointList = new List<Point>();
@@ -488,7 +488,7 @@ namespace Welsano.Whiteboard
                             pointList = StraightLine(iniP, endP);
                             break;
                         case "CbxPenStyleCircle":
-                            pointList = GenerateEclipseGeometry(iniP, endP);
+                            pointList = GenerateEllipseGeometry(iniP, endP);
                             break;
                         default:
                             break;
@@ -559,7 +559,7 @@ namespace Welsano.Whiteboard
         /// <summary>
         /// 绘制椭圆
         /// </summary>
-        private List<Point> GenerateEclipseGeometry(Point st, Point ed)
+        private List<Point> GenerateEllipseGeometry(Point st, Point ed)
         {
             //椭圆长轴
             double a = 0.5 * (ed.X - st.X);

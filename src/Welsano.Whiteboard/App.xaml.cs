@@ -16,7 +16,7 @@ namespace Welsano.Whiteboard
         }
         private void App_Startup(object sender, StartupEventArgs e)
         {
-            if (GetCurrentProcess("Welsano.Whiteboard"))
+            if (HasSameProcess("Welsano.Whiteboard"))
             {
                 Environment.Exit(0);
             }
@@ -78,7 +78,7 @@ namespace Welsano.Whiteboard
         /// </summary>
         /// <param name="processName"></param>
         /// <returns></returns>
-        public static bool GetCurrentProcess(string processName)
+        public static bool HasSameProcess(string processName)
         {
             bool hasSameProcess;//将有相同的名也放进去，包括本身通过下面判断：
             System.Diagnostics.Process[] allProcesses = System.Diagnostics.Process.GetProcesses();

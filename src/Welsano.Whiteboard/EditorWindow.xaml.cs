@@ -381,11 +381,11 @@ namespace Welsano.Whiteboard
         /// <summary>
         /// 切换笔大小
         /// </summary>
-        ///  <param name="type">笔的大小</param>
-        private void SwitchPen(int type)
+        ///  <param name="size">笔的大小</param>
+        private void SwitchPen(int size)
         {
-            shapeDrawingControl.InkCanvas.DefaultDrawingAttributes.Width = type;
-            shapeDrawingControl.InkCanvas.DefaultDrawingAttributes.Height = type;
+            shapeDrawingControl.InkCanvas.DefaultDrawingAttributes.Width = size;
+            shapeDrawingControl.InkCanvas.DefaultDrawingAttributes.Height = size;
 
         }
         #region 图形设置

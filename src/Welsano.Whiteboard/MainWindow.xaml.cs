@@ -31,7 +31,7 @@ namespace Welsano.Whiteboard
         private int zhankaiStatus = 0;//0 1
         private double row2Height = 0;
 
-        private List<CircleHistory> valuePairs = new List<CircleHistory>();//画圆的历史记录
+        private List<CircleHistory> circleHistories = new List<CircleHistory>();//画圆的历史记录
         private bool IsLeftButton = false;
         public MainWindow()
         {
@@ -390,10 +390,10 @@ namespace Welsano.Whiteboard
                     break;
             }
         }
-        private void SwitchPen(int type)
+        private void SwitchPen(int size)
         {
-            shapeDrawingControl.DefaultDrawingAttributes.Width = type;
-            shapeDrawingControl.DefaultDrawingAttributes.Height = type;
+            shapeDrawingControl.DefaultDrawingAttributes.Width = size;
+            shapeDrawingControl.DefaultDrawingAttributes.Height = size;
         }
         /// <summary>
         /// 画笔-选择类型
@@ -498,8 +498,8 @@ namespace Welsano.Whiteboard
                         StylusPointCollection col = new StylusPointCollection(pointList);
                         Stroke stroke = new Stroke(col);
                         stroke.DrawingAttributes = shapeDrawingControl.DefaultDrawingAttributes.Clone();
-                        valuePairs.Add(new CircleHistory() { ID = guid, stroke = stroke });
-                        valuePairs.Where(x => x.ID == guid).ToList().ForEach(x => shapeDrawingControl.Strokes.Remove(x.stroke));
+                        circleHistories.Add(new CircleHistory() { ID = guid, stroke = stroke });
+                        circleHistories.Where(x => x.ID == guid).ToList().ForEach(x => shapeDrawingControl.Strokes.Remove(x.stroke));
                         shapeDrawingControl.Strokes.Add(stroke);
                     }
                     if (PenStyle == "CbxPenStyleDashedLine")
@@ -548,10 +548,10 @@ namespace Welsano.Whiteboard
                 stroke.DrawingAttributes = shapeDrawingControl.DefaultDrawingAttributes.Clone();
                 shapeDrawingControl.Strokes.Add(stroke);
 
-                valuePairs.Add(new CircleHistory() { ID = guid, CurGuid = curguid, stroke = stroke });
+                circleHistories.Add(new CircleHistory() { ID = guid, CurGuid = curguid, stroke = stroke });
                 dotCount += 2;
             }
-            valuePairs.Where(x => x.ID == guid && x.CurGuid != curguid).ToList().ForEach(x => shapeDrawingControl.Strokes.Remove(x.stroke));
+            circleHistories.Where(x => x.ID == guid && x.CurGuid != curguid).ToList().ForEach(x => shapeDrawingControl.Strokes.Remove(x.stroke));
 
         }
 
@@ -612,9 +612,9 @@ namespace Welsano.Whiteboard
                     break;
             }
         }
-        private void SwitchRubber(int type)
+        private void SwitchRubber(int size)
         {
-            if (type == 64)
+            if (size == 64)
             {
                 shapeDrawingControl.Cursor = CreateCursorFromCur("/Welsano.Whiteboard;Component/Resource/icon-rubber3.cur");
             }
@@ -622,7 +622,7 @@ namespace Welsano.Whiteboard
             {
                 shapeDrawingControl.Cursor = CreateCursorFromCur("/Welsano.Whiteboard;Component/Resource/icon-rubber2.cur");
             }
-            shapeDrawingControl.EraserShape = new EllipseStylusShape(type, type);
+            shapeDrawingControl.EraserShape = new EllipseStylusShape(size, size);
         }
         /// <summary>
         /// 橡皮-选择橡皮

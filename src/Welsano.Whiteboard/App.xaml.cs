@@ -93,7 +93,7 @@ namespace Welsano.Whiteboard
                     }
                     catch (InvalidOperationException e)
                     {
-                        Console.WriteLine(e.Message.ToString());
+                        Console.WriteLine(e.Message);
                         continue;
                         //获取超过错误异常跳过本次循环
                     }

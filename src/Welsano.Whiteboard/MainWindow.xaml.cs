@@ -198,8 +198,7 @@ namespace Welsano.Whiteboard
         {
             Uri uri = new Uri(curPath, UriKind.Relative);
             var streamInfo = System.Windows.Application.GetResourceStream(uri);
-            var crs = new System.Windows.Input.Cursor(streamInfo.Stream);
-            return crs;
+            return new System.Windows.Input.Cursor(streamInfo.Stream);
         }
         private BitmapImage GetbtnBitmap(string key)
         {
@@ -525,7 +524,7 @@ namespace Welsano.Whiteboard
             double Totallen = Math.Sqrt(Math.Pow(beginPoint.X - endPoint.X, 2) + Math.Pow(beginPoint.Y - endPoint.Y, 2));//起始点到结束点长度
 
             Point currentPoint = new Point(beginPoint.X, beginPoint.Y);//
-            double tanlen = Math.Abs(endPoint.Y - beginPoint.Y) * 1.00 / Math.Abs(endPoint.X - beginPoint.X);
+            double tanlen = Math.Abs(endPoint.Y - beginPoint.Y) / Math.Abs(endPoint.X - beginPoint.X);
             double tanAngle = Math.Atan(tanlen) * 180 / Math.PI;//角度 x y都是增长的情况下
             int ptX = endPoint.X > beginPoint.X ? 1 : -1;
             int ptY = endPoint.Y > beginPoint.Y ? 1 : -1;

@@ -25,7 +25,7 @@ namespace Welsano.WpfZoomPanel
 
             DefaultStyleKeyProperty.OverrideMetadata(typeof(TransformControl), new FrameworkPropertyMetadata(typeof(TransformControl)));
         }
-        private Matrix mymat = new Matrix(1, 0, 0, 1, 0, 0);
+        private Matrix mymat = Matrix.Identity;
         #endregion
 
         public TransformControl()
